@@ -1,0 +1,61 @@
+using UnityEngine;
+
+namespace Launcher.Scripts.Component
+{
+    public class Repository : MonoBehaviour
+    {
+        [SerializeField] private EType eType;
+
+        [SerializeField] private GameObject content;
+
+        public enum EType
+        {
+            WorldSpace,
+            ScreenSpaceOverlay
+        }
+
+        private void Awake()
+        {
+            if (eType == EType.ScreenSpaceOverlay)
+            {
+                GetComponent<Canvas>().enabled = false;
+            }
+        }
+
+        public T Clone<T>(string n, bool instance)
+        {
+            var target = content.transform.Find(n);
+            if (target == null)
+            {
+                Debug.LogError("找不到實體 " + n);
+                throw new System.ArgumentException("找不到實體");
+            }
+
+            if (instance)
+            {
+                var clone = Instantiate(target.gameObject).GetComponent<T>();
+                return clone;
+            }
+
+            return target.GetComponent<T>();
+        }
+
+        public Transform Clone(string n, bool instance)
+        {
+            var target = content.transform.Find(n);
+            if (target == null)
+            {
+                Debug.LogError("找不到實體 " + n);
+                throw new System.ArgumentException("找不到實體");
+            }
+
+            if (instance)
+            {
+                var clone = Instantiate(target);
+                return clone;
+            }
+
+            return target;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using Fenranor.CUI.Views;
+
+namespace Launcher.Scripts.Domain.Lobby.UI
+{
+    public abstract class LobbyWindowBase : UIWindow
+    {
+    }
+}

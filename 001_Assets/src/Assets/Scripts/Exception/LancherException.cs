@@ -1,0 +1,11 @@
+using System;
+
+namespace Launcher.Scripts.Exception
+{
+    public class LauncherException : System.Exception
+    {
+        public LauncherException(string message) : base(message)
+        {
+        }
+    }
+}

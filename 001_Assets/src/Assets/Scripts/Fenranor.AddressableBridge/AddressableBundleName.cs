@@ -1,0 +1,7 @@
+namespace Fenranor.AddressableBridge
+{
+    public static class AddressableBundleName
+    {
+        public const string BattleMaps = "battle-maps/";
+    }
+}

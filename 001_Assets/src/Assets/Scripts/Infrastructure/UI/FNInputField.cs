@@ -1,0 +1,8 @@
+using UnityEngine.UI;
+
+namespace Fenranor.Infrastructure.UI
+{
+    public class FNInputField : InputField
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using TMPro;
+
+namespace Fenranor.Infrastructure.UI
+{
+    public class FNTextMeshProGUI : TextMeshProUGUI
+    {
+    }
+}

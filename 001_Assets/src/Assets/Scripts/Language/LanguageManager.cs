@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Launcher.Scripts.Language
+{
+    public class LanguageManager : MonoBehaviour
+    {
+         
+    }
+}

@@ -1,0 +1,7 @@
+namespace Launcher.Scripts.Singleton
+{
+    public interface IFNSingleton
+    {
+        public void DoClear();
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Fenranor.Infrastructure.Exceptions
+{
+    public class LoadingSceneException : Exception
+    {
+        public LoadingSceneException(string message) : base(message)
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Fenranor.Infrastructure.Exceptions
+{
+    public class SerializableDictionaryException : Exception
+    {
+        public SerializableDictionaryException(string message) : base(message)
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Fenranor.Infrastructure.Singleton
+{
+    public interface IFNSingleton
+    {
+        public void DoClear();
+    }
+}

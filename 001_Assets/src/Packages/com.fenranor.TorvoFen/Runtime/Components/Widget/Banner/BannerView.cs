@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Fenranor.Components.Widget.Banner
+{
+    public class BannerView : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,106 @@
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Fenranor.Components.Widget
+{
+    [RequireComponent(typeof(Button))]
+    public class ButtonScaling : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
+    {
+        private const float BaseDesignResolution = 150;
+        
+        private Vector3 _originalScale;
+        private Vector3 _scaleCache;
+        private float _scaleRate;
+        private Button _targetButton;
+        private Image _image;
+        private float _cWidth;
+        private float _cHeight;
+        
+        [Tooltip("持續播放時間")]
+        [SerializeField] private float duration = 0.2f;
+        [Tooltip("縮小範圍值")]
+        [SerializeField] private float size = 0.8f;
+        [Tooltip("同步按鈕狀態")]
+        [SerializeField] private bool sync;
+        
+        private void Awake()
+        {
+            _targetButton = gameObject.GetComponent<Button>();
+            _image = gameObject.GetComponent<Image>();
+            var rect = gameObject.GetComponent<RectTransform>().rect;
+            _cWidth = rect.width / 2;
+            _cHeight = rect.height / 2;
+        }
+        
+        private void Start()
+        {
+            _originalScale = transform.localScale;
+ 
+            var rect = GetComponent<RectTransform>().rect;
+            var maxLen = Mathf.Max(rect.width, rect.height);
+            var sz = BaseDesignResolution * (1 - size);
+            _scaleRate = maxLen <= BaseDesignResolution ? size : (maxLen - sz) / maxLen;
+            _scaleCache = _originalScale * _scaleRate;
+        }
+        
+        public void OnPointerDown(PointerEventData eventData)
+        {
+            if (!IsEnabled())
+            {
+                return;
+            }
+            
+            UpdateRayCastPending(_scaleRate);
+            transform.transform.localScale = _scaleCache;
+        }
+ 
+        public void OnPointerUp(PointerEventData eventData)
+        {
+            if (!IsEnabled())
+            {
+                return;
+            }
+            
+            transform.DOScale(1, duration).SetEase(Ease.OutBack).onComplete = () =>
+            {
+                transform.transform.localScale = _originalScale;
+                UpdateRayCastPending(1);
+            };
+        }
+ 
+        private bool IsEnabled()
+        {
+            if (_targetButton == null)
+            {
+                return false;
+            }
+ 
+            if (!_targetButton.enabled)
+            {
+                return false;
+            }
+ 
+            return _targetButton.interactable;
+        }
+        
+        private void UpdateRayCastPending(float scaleRate)
+        {
+            if (_image == null)
+            {
+                return;
+            }
+            
+            var scaledRate = 1 - scaleRate;
+            Debug.LogFormat("rate: {0}", scaledRate);
+            var xSpace = _cWidth * scaledRate;
+            var ySpace = _cHeight * scaledRate;
+            var left = xSpace * -1;
+            var right = xSpace * -1;
+            var top = ySpace * -1;
+            var bottom = ySpace * -1;
+            _image.raycastPadding = new Vector4(left, bottom, right, top);
+        }
+    }
+}

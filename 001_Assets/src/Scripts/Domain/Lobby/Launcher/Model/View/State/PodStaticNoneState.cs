@@ -1,0 +1,7 @@
+namespace Launcher.Scripts.Domain.Lobby.Launcher.View.State
+{
+    public class PodStaticNoneState : PodStaticStateBase
+    {
+
+    }
+}
