@@ -21,12 +21,12 @@ namespace Launcher.Scripts.Tools
         public static void AddFileSecurity(string fileName, string account, FileSystemRights rights,
             AccessControlType controlType)
         {
-            var fSecurity = File.GetAccessControl(fileName);
+            var fSecurity = new FileInfo(fileName).GetAccessControl();
             fSecurity.AddAccessRule(new FileSystemAccessRule(account, rights, controlType
                 )
             );
 
-            File.SetAccessControl(fileName, fSecurity);
+            new FileInfo(fileName).SetAccessControl(fSecurity);
         }
     }
 }

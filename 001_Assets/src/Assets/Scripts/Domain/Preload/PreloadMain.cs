@@ -62,6 +62,7 @@ namespace Launcher.Scripts.Domain.Preload
 
         private void OnDownloadProgress(float value)
         {
+            downloadAssetHandler.UpdateProgress(value);
         }
 
 

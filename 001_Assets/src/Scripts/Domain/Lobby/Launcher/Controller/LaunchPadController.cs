@@ -1,5 +1,5 @@
 using Launcher.Scripts.Tools;
-using Fenranor.Infrastructure.Extensions;
+using Fenranor.Extensions;
 using UnityEngine;
 using Launcher.Scripts.Domain.Lobby.Launcher.View;
 using Launcher.Scripts.Domain.Lobby.Pod.Controller;

@@ -202,7 +202,7 @@ namespace Launcher.Scripts.Domain.Lobby.Pod.Controller
                 return EPodFSMState.Downloadable;
             }
 
-            return HasNewVersion() ? EPodFSMState.Repair : EPodFSMState.Stop;
+            return HasNewVersion() ? EPodFSMState.Update : EPodFSMState.Stop;
         }
     }
 }

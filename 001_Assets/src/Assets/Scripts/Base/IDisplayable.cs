@@ -1,0 +1,6 @@
+namespace Launcher.Scripts.Base
+{
+    public interface IDisplayable
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Launcher.Scripts.Saving.Model
+{
+    public interface ISaveModel
+    {
+    }
+}

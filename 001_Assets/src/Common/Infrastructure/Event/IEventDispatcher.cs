@@ -1,0 +1,6 @@
+namespace Fenranor.Infrastructure.Event
+{
+    public interface IEventDispatcher
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Launcher.Scripts.Domain.Lobby.Base
+{
+    public interface ILobbyGUIBase
+    {
+    }
+}
