@@ -234,6 +234,13 @@ namespace UnityEngine.AddressableAssets
             return handle;
         }
 
+        internal static void Clear()
+        {
+            lock (Catalogs) Catalogs.Clear();
+            _keys = new Dictionary<string, List<string>>();
+            InternalIdTransformFunc = null;
+        }
+
         /// <summary>Nothing is held in memory for a handle here, so there is nothing to free.</summary>
         public static void Release<TObject>(TObject obj)
         {

@@ -116,6 +116,8 @@ namespace UnityEngine
 
         public T GetComponent<T>() => Components.Where(c => !c.Destroyed).OfType<T>().FirstOrDefault();
 
+        public T[] GetComponents<T>() => Components.Where(c => !c.Destroyed).OfType<T>().ToArray();
+
         public T[] GetComponentsInChildren<T>()
         {
             var found = new List<T>();

@@ -213,14 +213,23 @@ namespace UnityEngine
         public static Resolution currentResolution => resolutions[2];
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
-        public static bool fullScreen { get; set; }
+        private static bool _fullScreen;
+
+        public static bool fullScreen
+        {
+            get => _fullScreen;
+            set
+            {
+                _fullScreen = value;
+                Debug.Log($"[Screen] {width}x{height} {(value ? "full screen" : "windowed")}");
+            }
+        }
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {
             Screen.width = width;
             Screen.height = height;
             fullScreen = fullscreen;
-            Debug.Log($"[Screen] {width}x{height} {(fullscreen ? "full screen" : "windowed")}");
         }
     }
 
