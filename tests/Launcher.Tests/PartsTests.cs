@@ -88,6 +88,7 @@ namespace Launcher.Tests
             Assert.False(handler.ContainSensitiveWord("badminton class"));
             Assert.Equal("a ****!", handler.Replace("a verybadword!"));
             Assert.Equal("a ##!", handler.Replace("a verybadword!", '#', 2));
+            Assert.Equal("x****", handler.Replace("xverybadword"));
         }
 
         [Fact]

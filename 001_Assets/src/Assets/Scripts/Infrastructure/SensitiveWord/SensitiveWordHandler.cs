@@ -48,7 +48,7 @@ namespace Fenranor.Infrastructure.SensitiveWord
             var lowerCase = content.ToLower();
             var sensitiveNodes = _sensitiveWords.GetNodes(lowerCase);
             var significantNodes = _significantWords.GetNodes(lowerCase);
-            var preIndex = 0;
+            var preIndex = -2;
             var counter = 0;
             var removeCount = 0;
             _stringBuilder.Append(content);
