@@ -309,22 +309,63 @@ namespace Launcher.Tests
             Assert.Throws<FenranorCUIException>(() => bare.Hide(false));
         }
 
+        /// <summary>A countdown as a caller keeps one: its ticks, when it completed, and when it was registered.</summary>
+        private sealed class Countdown
+        {
+            public readonly CountdownScheduleJob Job;
+            public readonly List<int> Ticks = new List<int>();
+            public readonly Stopwatch Clock = new Stopwatch();
+            public double CompletedAfter = -1;
+            public int Completed;
+
+            public Countdown(int seconds)
+            {
+                Job = new CountdownScheduleJob(seconds) { Running = true };
+                Job.TickAction += Ticks.Add;
+                Job.CompletedAction += _ =>
+                {
+                    Completed++;
+                    CompletedAfter = Clock.Elapsed.TotalSeconds;
+                };
+            }
+
+            public void RegisterTo(TimerScheduleManager manager)
+            {
+                Clock.Start();
+                manager.Register(Job);
+            }
+
+            public void AssertCompletedIn(int seconds)
+            {
+                Assert.Equal(1, Completed);
+                Assert.Equal(seconds, Ticks.Sum());
+                Assert.True(CompletedAfter >= seconds - 1, $"completed after {CompletedAfter:0.0} s");
+            }
+        }
+
         [Fact]
         public void TimerScheduleManagerTicksJobsWithRealSeconds()
         {
             using var world = new World();
             var manager = new GameObject("TimerScheduleManager").AddComponent<TimerScheduleManager>();
-            var job = new CountdownScheduleJob(10) { Running = true };
-            var ticks = new List<int>();
-            job.TickAction += ticks.Add;
-            var clock = Stopwatch.StartNew();
+            var a = new Countdown(2);
+            var b = new Countdown(3);
+            var c = new Countdown(10);
+            a.Job.TickAction += _ =>
+            {
+                if (a.Ticks.Count == 1) b.RegisterTo(manager);
+            };
 
-            manager.Register(job);
+            a.RegisterTo(manager);
+            c.RegisterTo(manager);
+            Assert.True(Player.RunUntil(() => b.Clock.Elapsed.TotalSeconds > 1.5, 10));
+            manager.Unregister(c.Job);
 
-            Assert.True(Player.RunUntil(() => job.TotalSeconds < 10, 10));
-            Assert.InRange(10 - job.TotalSeconds, 1, (int)Math.Ceiling(clock.Elapsed.TotalSeconds));
-            Assert.Equal(10 - job.TotalSeconds, ticks.Sum());
-            Assert.True(job.Running);
+            Assert.True(Player.RunUntil(() => a.Completed > 0 && b.Completed > 0, 10));
+            a.AssertCompletedIn(2);
+            b.AssertCompletedIn(3);
+            Assert.Equal(0, c.Completed);
+            Assert.False(c.Job.Running);
         }
 
         [Fact]
@@ -332,17 +373,17 @@ namespace Launcher.Tests
         {
             using var world = new World();
             var manager = new GameObject("TimerScheduleManager").AddComponent<TimerScheduleManager>();
-            var job = new CountdownScheduleJob(1) { Running = true };
-            var completed = 0;
-            job.CompletedAction += _ => completed++;
+            var d = new Countdown(4);
+            Player.RunUntil(() => false, 2.5f);
 
-            manager.Register(job);
+            d.RegisterTo(manager);
 
-            Assert.True(Player.RunUntil(() => completed > 0, 10));
-            Assert.False(job.Running);
-            Assert.True(job.TotalSeconds <= 0);
-            Player.RunUntil(() => false, 1.5f);
-            Assert.Equal(1, completed);
+            Assert.True(Player.RunUntil(() => d.Ticks.Count > 0, 10));
+            Assert.InRange(d.Ticks[0], 0, 1);
+            Assert.True(Player.RunUntil(() => d.Completed > 0, 10));
+            Assert.False(d.Job.Running);
+            Player.RunUntil(() => false, 1.2f);
+            d.AssertCompletedIn(4);
         }
 
         [Fact]

@@ -98,18 +98,19 @@ namespace Fenranor.Infrastructure.Schedule
                 if (_schedules.Count == 0)
                 {
                     yield return _waitForSeconds;
+                    _previousDateTime = DateTime.Now;
                 }
                 else
                 {
+                    yield return _waitForSeconds;
                     var now = DateTime.Now;
                     var elapsedSeconds = (int)(now - _previousDateTime).TotalSeconds;
                     var anyRunning = false;
-                    foreach (var schedule in _schedules)
+                    foreach (var schedule in _schedules.ToArray())
                     {
                         if (schedule.Running)
                         {
                             anyRunning = true;
-                            yield return _waitForSeconds;
                             schedule.Tick(elapsedSeconds);
                         }
                     }
