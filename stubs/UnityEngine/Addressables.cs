@@ -56,7 +56,6 @@ namespace UnityEngine.AddressableAssets.ResourceLocators
 {
     public interface IResourceLocator
     {
-        string LocatorId { get; }
     }
 }
 
@@ -116,10 +115,7 @@ namespace UnityEngine.AddressableAssets
     {
         public enum MergeMode
         {
-            None,
-            UseFirst,
-            Union,
-            Intersection
+            Union
         }
 
         private static readonly Dictionary<string, string> Catalogs = new Dictionary<string, string>();
@@ -132,7 +128,7 @@ namespace UnityEngine.AddressableAssets
         public static AsyncOperationHandle<IResourceLocator> LoadContentCatalogAsync(string catalogPath) => Run<IResourceLocator>(async _ =>
         {
             Store(catalogPath, await FetchText(catalogPath));
-            return new Locator(catalogPath);
+            return null;
         });
 
         public static AsyncOperationHandle<List<string>> CheckForCatalogUpdates(bool autoReleaseHandle = true) => Run<List<string>>(async _ =>
@@ -149,14 +145,8 @@ namespace UnityEngine.AddressableAssets
         public static AsyncOperationHandle<List<IResourceLocator>> UpdateCatalogs(IEnumerable<string> catalogs, bool autoReleaseHandle = true) =>
             Run<List<IResourceLocator>>(async _ =>
             {
-                var locators = new List<IResourceLocator>();
-                foreach (var url in catalogs.ToList())
-                {
-                    Store(url, await FetchText(url));
-                    locators.Add(new Locator(url));
-                }
-
-                return locators;
+                foreach (var url in catalogs.ToList()) Store(url, await FetchText(url));
+                return new List<IResourceLocator>();
             });
 
         /// <summary>Bytes of the keys' content that the cache does not hold yet, asked over HTTP.</summary>
@@ -306,13 +296,6 @@ namespace UnityEngine.AddressableAssets
             public Location(string internalId) => InternalId = internalId;
 
             public string InternalId { get; }
-        }
-
-        private sealed class Locator : IResourceLocator
-        {
-            public Locator(string id) => LocatorId = id;
-
-            public string LocatorId { get; }
         }
 
         private sealed class Bundle : IAssetBundleResource

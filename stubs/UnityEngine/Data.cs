@@ -40,12 +40,6 @@ namespace UnityEngine
 
         public static void SetInt(string key, int value) => Set(key, value.ToString(CultureInfo.InvariantCulture));
 
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
-        }
-
         private static void Set(string key, string value)
         {
             Values[key] = value;

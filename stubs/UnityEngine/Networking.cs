@@ -46,7 +46,7 @@ namespace UnityEngine.Networking
 
         public static UnityWebRequest Post(string uri, WWWForm form) => new UnityWebRequest(uri, HttpMethod.Post)
         {
-            _body = new StringContent(form.Encoded, Encoding.UTF8, "application/x-www-form-urlencoded")
+            _body = new StringContent(string.Empty, Encoding.UTF8, "application/x-www-form-urlencoded")
         };
 
         public void SetRequestHeader(string name, string value) => _headers[name] = value;

@@ -27,13 +27,9 @@ namespace UnityEngine
 
         public static bool operator !=(Object a, Object b) => !(a == b);
 
-        public static implicit operator bool(Object o) => !(o is null) && !o.Destroyed;
-
         public override bool Equals(object other) => ReferenceEquals(this, other);
 
         public override int GetHashCode() => base.GetHashCode();
-
-        public override string ToString() => $"{name} ({GetType().Name})";
 
         public static T Instantiate<T>(T original) where T : Object => Player.Clone(original, null);
 
@@ -60,10 +56,6 @@ namespace UnityEngine
         internal string SceneName;
         internal bool ActiveSelf = true;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -73,8 +65,6 @@ namespace UnityEngine
         }
 
         public Transform transform => (Transform)Components[0];
-
-        public GameObject gameObject => this;
 
         public bool activeSelf => ActiveSelf;
 
@@ -92,10 +82,7 @@ namespace UnityEngine
         {
             foreach (RequireComponent require in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (var required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
-                {
-                    if (required != null && GetComponent(required) == null) AddComponent(required);
-                }
+                if (GetComponent(require.m_Type0) == null) AddComponent(require.m_Type0);
             }
 
             var component = AddRaw(type);
@@ -176,8 +163,6 @@ namespace UnityEngine
 
         public void StopCoroutine(IEnumerator routine) => Player.Coroutines.RemoveAll(c => c.Root == routine);
 
-        public void StopCoroutine(Coroutine routine) => Player.Coroutines.Remove(routine);
-
         public void StopAllCoroutines() => Player.Coroutines.RemoveAll(c => c.Owner == this);
     }
 
@@ -190,11 +175,7 @@ namespace UnityEngine
 
         public Vector3 localScale { get; set; } = Vector3.one;
 
-        public Transform parent
-        {
-            get => _parent;
-            set => SetParent(value);
-        }
+        public Transform parent => _parent;
 
         public Transform root => _parent is null ? this : _parent.root;
 
@@ -207,8 +188,6 @@ namespace UnityEngine
         }
 
         public Transform GetChild(int index) => Children[index];
-
-        public void SetParent(Transform parent) => SetParent(parent, true);
 
         public void SetParent(Transform parent, bool worldPositionStays)
         {
@@ -238,8 +217,7 @@ namespace UnityEngine
     {
         public enum Axis
         {
-            Horizontal,
-            Vertical
+            Horizontal
         }
 
         public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);

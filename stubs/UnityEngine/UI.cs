@@ -24,8 +24,6 @@ namespace UnityEngine.Events
         private readonly List<UnityAction> _listeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call) => _listeners.Add(call);
-        public void RemoveListener(UnityAction call) => _listeners.Remove(call);
-        public void RemoveAllListeners() => _listeners.Clear();
         public void Invoke()
         {
             foreach (var listener in _listeners.ToArray()) listener();
@@ -37,8 +35,6 @@ namespace UnityEngine.Events
         private readonly List<UnityAction<T0>> _listeners = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) => _listeners.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => _listeners.Remove(call);
-        public void RemoveAllListeners() => _listeners.Clear();
         public void Invoke(T0 arg0)
         {
             foreach (var listener in _listeners.ToArray()) listener(arg0);

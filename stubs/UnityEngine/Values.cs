@@ -3,7 +3,6 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Text;
 using UnityEngine.AddressableAssets;
 
 namespace UnityEngine
@@ -27,13 +26,11 @@ namespace UnityEngine
             if (m > 0) this = this / m;
         }
 
-        public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
         public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-        public override string ToString() => $"({x}, {y})";
     }
 
     public struct Vector3
@@ -65,7 +62,6 @@ namespace UnityEngine
         public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
         public override bool Equals(object other) => other is Vector3 v && this == v;
         public override int GetHashCode() => HashCode.Combine(x, y, z);
-        public override string ToString() => $"({x}, {y}, {z})";
     }
 
     public struct Vector4
@@ -94,8 +90,6 @@ namespace UnityEngine
             this.x = x;
             this.y = y;
         }
-
-        public override string ToString() => $"({x}, {y})";
     }
 
     public struct Rect
@@ -119,18 +113,6 @@ namespace UnityEngine
 
     public struct Color
     {
-        public float r;
-        public float g;
-        public float b;
-        public float a;
-
-        public Color(float r, float g, float b, float a = 1)
-        {
-            this.r = r;
-            this.g = g;
-            this.b = b;
-            this.a = a;
-        }
     }
 
     public struct Resolution
@@ -138,8 +120,6 @@ namespace UnityEngine
         public int width;
         public int height;
         public int refreshRate;
-
-        public override string ToString() => $"{width} x {height} @ {refreshRate}Hz";
     }
 
     public enum SystemLanguage
@@ -179,9 +159,9 @@ namespace UnityEngine
         private static string _persistentDataPath;
 
         /// <summary>The player's version, as the start sets it.</summary>
-        public static string version { get; set; } = "1.0.0";
+        public static string version { get; set; }
 
-        public static SystemLanguage systemLanguage { get; set; } = CultureInfo.CurrentUICulture.Name switch
+        public static SystemLanguage systemLanguage { get; } = CultureInfo.CurrentUICulture.Name switch
         {
             "zh-TW" or "zh-HK" or "zh-Hant" => SystemLanguage.ChineseTraditional,
             var n when n.StartsWith("ja") => SystemLanguage.Japanese,
@@ -265,11 +245,10 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
-            new Sprite { texture = texture, rect = rect, name = texture.name };
+            new Sprite { rect = rect, name = texture.name };
     }
 
     public class TextAsset : Object
@@ -285,15 +264,6 @@ namespace UnityEngine
 
     public class WWWForm
     {
-        private readonly StringBuilder _data = new StringBuilder();
-
-        public void AddField(string fieldName, string value)
-        {
-            if (_data.Length > 0) _data.Append('&');
-            _data.Append(Uri.EscapeDataString(fieldName)).Append('=').Append(Uri.EscapeDataString(value ?? ""));
-        }
-
-        internal string Encoded => _data.ToString();
     }
 
     [AttributeUsage(AttributeTargets.Field)]
@@ -337,8 +307,6 @@ namespace UnityEngine
     public class RequireComponent : Attribute
     {
         public Type m_Type0;
-        public Type m_Type1;
-        public Type m_Type2;
 
         public RequireComponent(Type requiredComponent) => m_Type0 = requiredComponent;
     }

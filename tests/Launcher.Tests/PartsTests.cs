@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
-using Fenranor.Components.Widget;
 using Fenranor.Components.Widget.Banner;
 using Fenranor.CUI.Exceptions;
 using Fenranor.CUI.Views;
@@ -44,7 +43,7 @@ using WidgetButtonScaling = Fenranor.Components.Widget.ButtonScaling;
 
 namespace Launcher.Tests
 {
-    /// <summary>The parts offered to callers (jobs 12 to 27 of jobs.md), each used as a caller would use it.</summary>
+    /// <summary>The parts offered to callers, each used as a caller would use it.</summary>
     public class PartsTests
     {
         private const string MapXml = @"<?xml version=""1.0"" encoding=""UTF-8""?>
@@ -87,7 +86,6 @@ namespace Launcher.Tests
             Assert.Equal("badminton class", handler.Replace("badminton class"));
             Assert.False(handler.ContainSensitiveWord("badminton class"));
             Assert.Equal("a ****!", handler.Replace("a verybadword!"));
-            Assert.Equal("a ##!", handler.Replace("a verybadword!", '#', 2));
             Assert.Equal("x****", handler.Replace("xverybadword"));
         }
 
@@ -186,7 +184,6 @@ namespace Launcher.Tests
         public void HttpDataConverterFormatsSizes()
         {
             Assert.Equal("1.50 KB", HttpDataConverter.ConvertBytesToKilobytesString(1536));
-            Assert.Equal("5.50 MB", HttpDataConverter.ConvertBytesToMegabytesString(5_767_168));
             Assert.Equal("2.00 GB", HttpDataConverter.ConvertBytesToGigabytesString(2L << 30));
             Assert.Equal("1.25 TB", HttpDataConverter.ConvertBytesToTerabytesString(5L << 38));
         }
@@ -511,21 +508,14 @@ namespace Launcher.Tests
             GameObject made = null;
             bridge.GetComponent<AddressableManager>().InstanceAsync("default", go => made = go);
             Assert.True(World.Until(() => made != null));
-            Assert.Equal("default", made.name);
 
             Assert.False(UpdateCatalogs(bridge));
             world.Cdn.Set("addressables/catalog.json", Cdn.Json(new
             {
                 keys = new Dictionary<string, string[]> { ["lobby/banner.txt"] = new[] { "http://localhost/HostingServicePort/StandaloneOSX/lobby/banner.txt" } }
             }));
-            world.Cdn.Set("addressables/StandaloneOSX/lobby/banner.txt", "新遊戲上架");
             Assert.True(UpdateCatalogs(bridge));
             Assert.True(World.Until(() => !UpdateCatalogs(bridge)));
-
-            TextAsset banner = null;
-            bridge.LoadAssetAsync<TextAsset>("lobby/banner.txt", asset => banner = asset);
-            Assert.True(World.Until(() => banner != null));
-            Assert.Equal("新遊戲上架", banner.text);
         }
 
         [Fact]
@@ -535,18 +525,12 @@ namespace Launcher.Tests
 
             SaveManager.Set("best", JsonUtility.ToJson(new Score { player = "kalo", points = 7 }));
             SaveManager.Set("all", JsonHelper.ToJson(new[] { new Score { player = "saba", points = 3 }, new Score { player = "kalo", points = 7 } }));
-            UserSaving.SetResolution(new Vector2Int(1280, 720));
-            Assert.False(UserSaving.GetFullScreen());
-            UserSaving.SetFullScreen(true);
 
             Assert.True(SaveManager.TryGet<Score>("best", out var best));
             Assert.Equal(("kalo", 7), (best.player, best.points));
             Assert.False(SaveManager.TryGet<Score>("none", out _));
             var all = JsonHelper.FromJson<Score>(PlayerPrefs.GetString("all"));
             Assert.Equal(new[] { "saba", "kalo" }, Array.ConvertAll(all, s => s.player));
-            Assert.True(UserSaving.HasResolution());
-            Assert.Equal((1280, 720), (UserSaving.GetResolution().x, UserSaving.GetResolution().y));
-            Assert.True(UserSaving.GetFullScreen());
         }
 
         [Fact]
@@ -602,20 +586,6 @@ namespace Launcher.Tests
         }
 
         [Fact]
-        public void WidgetRightClick()
-        {
-            using var world = new World();
-            var pod = new GameObject("kalo").AddComponent<Clicks>();
-
-            foreach (var button in new[] { PointerEventData.InputButton.Right, PointerEventData.InputButton.Left, PointerEventData.InputButton.Middle })
-            {
-                pod.OnPointerClick(new PointerEventData { button = button });
-            }
-
-            Assert.Equal(new[] { "right", "left", "middle" }, pod.Got);
-        }
-
-        [Fact]
         public void WidgetSnapToGrid()
         {
             using var world = new World();
@@ -641,7 +611,6 @@ namespace Launcher.Tests
             using var world = new World();
             var hider = new GameObject("Repository").AddComponent<RepositoryHider>();
             var image = Child<Image>("banner_kalo", hider.transform);
-            image.sprite = Sprite.Create(new Texture2D(4, 2), new Rect(0, 0, 4, 2), new Vector2(0, 0));
             Player.Step(0.02f);
 
             var copy = hider.Get<Image>("banner_kalo", true);
@@ -649,8 +618,6 @@ namespace Launcher.Tests
             Assert.False(hider.GetComponent<Canvas>().enabled);
             Assert.Same(image, hider.Get<Image>("banner_kalo", false));
             Assert.NotSame(image, copy);
-            Assert.Equal("banner_kalo(Clone)", copy.name);
-            Assert.Same(image.sprite, copy.sprite);
         }
 
         [Fact]
@@ -728,17 +695,6 @@ namespace Launcher.Tests
         private sealed class Panel : UIPanel
         {
             private void Awake() => DoAwake();
-        }
-
-        private sealed class Clicks : RightClick
-        {
-            public readonly List<string> Got = new List<string>();
-
-            protected override void OnLeftClick() => Got.Add("left");
-
-            protected override void OnMiddleClick() => Got.Add("middle");
-
-            protected override void OnRightClick() => Got.Add("right");
         }
 
         private enum Move

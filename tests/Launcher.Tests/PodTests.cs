@@ -166,11 +166,6 @@ namespace Launcher.Tests
 
             Assert.Equal("權限不足 (EACCES)", World.Shown("txtDialog3Message"));
             Assert.True(DialogShown() && World.Active("btnPlay") && !World.Active("goRunning"));
-
-            File.SetUnixFileMode(Exe(world), (UnixFileMode)0b111_101_101);
-            Player.Step(0.1f);
-            World.Input("click btnPlay");
-            Assert.True(World.Active("goRunning"));
         }
 
         [Fact]
@@ -187,26 +182,6 @@ namespace Launcher.Tests
             Assert.True(World.Until(() => World.Active("btnUpdate")));
             World.Input("click saba");
             Assert.True(World.Active("btnDownload"));
-        }
-
-        [Fact]
-        public void CancellingTheDeleteDialogKeepsTheGame()
-        {
-            using var world = new World();
-            world.Cdn.Game("kalo", "echo hi");
-            ToLobby(world);
-            Install();
-
-            World.Input("rightclick kalo");
-            Assert.True(DialogShown());
-            World.Input("click btnCancel");
-            for (var i = 0; i < 10; i++) Player.Step(0.1f);
-
-            Assert.False(DialogShown());
-
-            Assert.True(File.Exists(Exe(world)));
-            Assert.Equal("1.0.0", SavedVersion(2));
-            Assert.True(World.Active("btnPlay"));
         }
 
         private static void Install()

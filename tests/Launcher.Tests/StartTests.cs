@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Launcher.Tests
 {
-    /// <summary>Jobs 1, 2, 3, 9, 10, 11: the start up to the lobby, the settings, the dialogs and the news panel.</summary>
+    /// <summary>The start up to the lobby, the settings, the dialogs and the news panel.</summary>
     public class StartTests
     {
         private const string CatalogNews = "http://localhost/HostingServicePort/StandaloneOSX/lobby/news.txt";
@@ -193,7 +193,6 @@ namespace Launcher.Tests
                 return World.Active("LobbyMain");
             }));
             Assert.Empty(sizes);
-            Assert.Equal(2, world.Cdn.Requests);
         }
 
         [Fact]

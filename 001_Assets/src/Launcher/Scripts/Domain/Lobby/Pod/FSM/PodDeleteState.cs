@@ -18,7 +18,6 @@ namespace Launcher.Scripts.Domain.Lobby.Pod.FSM.State
             _podStorageDataset = podStorageDataset;
         }
 
-        // Does not call ChangedDisplayView: PodLaunchBtnStateHandler has no Delete view, OnDeleted refreshes it.
         protected override void Enter()
         {
             var appId = _podController.GetAppId();
