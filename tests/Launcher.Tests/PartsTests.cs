@@ -306,40 +306,6 @@ namespace Launcher.Tests
             Assert.Throws<FenranorCUIException>(() => bare.Hide(false));
         }
 
-        /// <summary>A countdown as a caller keeps one: its ticks, when it completed, and when it was registered.</summary>
-        private sealed class Countdown
-        {
-            public readonly CountdownScheduleJob Job;
-            public readonly List<int> Ticks = new List<int>();
-            public readonly Stopwatch Clock = new Stopwatch();
-            public double CompletedAfter = -1;
-            public int Completed;
-
-            public Countdown(int seconds)
-            {
-                Job = new CountdownScheduleJob(seconds) { Running = true };
-                Job.TickAction += Ticks.Add;
-                Job.CompletedAction += _ =>
-                {
-                    Completed++;
-                    CompletedAfter = Clock.Elapsed.TotalSeconds;
-                };
-            }
-
-            public void RegisterTo(TimerScheduleManager manager)
-            {
-                Clock.Start();
-                manager.Register(Job);
-            }
-
-            public void AssertCompletedIn(int seconds)
-            {
-                Assert.Equal(1, Completed);
-                Assert.Equal(seconds, Ticks.Sum());
-                Assert.True(CompletedAfter >= seconds - 1, $"completed after {CompletedAfter:0.0} s");
-            }
-        }
-
         [Fact]
         public void TimerScheduleManagerTicksJobsWithRealSeconds()
         {
@@ -679,6 +645,40 @@ namespace Launcher.Tests
             var go = new GameObject(name);
             go.transform.SetParent(parent, false);
             return go.GetComponent<T>() ?? go.AddComponent<T>();
+        }
+
+        /// <summary>A countdown as a caller keeps one: its ticks, when it completed, and when it was registered.</summary>
+        private sealed class Countdown
+        {
+            public readonly CountdownScheduleJob Job;
+            public readonly List<int> Ticks = new List<int>();
+            public readonly Stopwatch Clock = new Stopwatch();
+            public double CompletedAfter = -1;
+            public int Completed;
+
+            public Countdown(int seconds)
+            {
+                Job = new CountdownScheduleJob(seconds) { Running = true };
+                Job.TickAction += Ticks.Add;
+                Job.CompletedAction += _ =>
+                {
+                    Completed++;
+                    CompletedAfter = Clock.Elapsed.TotalSeconds;
+                };
+            }
+
+            public void RegisterTo(TimerScheduleManager manager)
+            {
+                Clock.Start();
+                manager.Register(Job);
+            }
+
+            public void AssertCompletedIn(int seconds)
+            {
+                Assert.Equal(1, Completed);
+                Assert.Equal(seconds, Ticks.Sum());
+                Assert.True(CompletedAfter >= seconds - 1, $"completed after {CompletedAfter:0.0} s");
+            }
         }
 
         [Serializable]
