@@ -340,11 +340,11 @@ namespace DG.Tweening
     public static class ShortcutExtensions
     {
         /// <summary>Moves the scale to endValue over duration seconds of game time, then runs onComplete.</summary>
-        public static Tweener DOScale(this UnityEngine.Transform target, float endValue, float duration)
+        public static Tweener DOScale(this UnityEngine.Transform target, UnityEngine.Vector3 endValue, float duration)
         {
             var tween = new Tweener();
             var from = target.localScale;
-            var to = UnityEngine.Vector3.one * endValue;
+            var to = endValue;
             var elapsed = 0f;
             UnityEngine.Player.EveryFrame(() =>
             {

@@ -64,7 +64,7 @@ namespace Launcher.Scripts.Component
                 return;
             }
         
-            transform.DOScale(1, duration).SetEase(Ease.OutBack)
+            transform.DOScale(_originalScale, duration).SetEase(Ease.OutBack)
                 .onComplete = () => { transform.transform.localScale = _originalScale; };
         }
 

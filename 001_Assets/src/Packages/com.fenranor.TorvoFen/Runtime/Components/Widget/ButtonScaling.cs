@@ -63,7 +63,7 @@ namespace Fenranor.Components.Widget
                 return;
             }
             
-            transform.DOScale(1, duration).SetEase(Ease.OutBack).onComplete = () =>
+            transform.DOScale(_originalScale, duration).SetEase(Ease.OutBack).onComplete = () =>
             {
                 transform.transform.localScale = _originalScale;
                 UpdateRayCastPending(1);
