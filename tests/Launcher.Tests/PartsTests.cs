@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using Fenranor.Components.Widget.Banner;
@@ -53,14 +54,14 @@ namespace Launcher.Tests
  <layer name=""ground"" width=""3"" height=""2"">
   <data encoding=""csv"">
 1,2,3,
-101,0,102
+101,0,2147483750
 </data>
  </layer>
 </map>";
 
         private const string WallTsx = @"<tileset name=""wall"">
  <tile id=""0""/>
- <tile id=""1""><properties><property name=""hp"" type=""int"" value=""30""/><property name=""kind"" type=""string"" value=""stone""/></properties></tile>
+ <tile id=""1""><properties><property name=""hp"" type=""int"" value=""30""/><property name=""kind"" type=""string"" value=""stone""/><property name=""tint"" value=""grey""/></properties></tile>
 </tileset>";
 
         private static readonly Vector3 Hidden = Constants.HidePosition;
@@ -110,6 +111,7 @@ namespace Launcher.Tests
             var props = tileSet.GetTsxTileById(tile.Gid - tileSet.FirstStageId).GetTsxTileGroup().GetTileProps();
             Assert.Equal(30, props[0].GetValue<int>());
             Assert.Equal("stone", props[1].GetValue<string>());
+            Assert.Equal("grey", props[2].GetValue<string>());
         }
 
         [Fact]
@@ -128,14 +130,23 @@ namespace Launcher.Tests
         [Fact]
         public void ServerDateTimeAnswersFromTheServersClock()
         {
-            ServerDateTime.Initialize("2024-03-10 12:00:00");
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+            try
+            {
+                ServerDateTime.Initialize("2024-03-10 12:00:00");
 
-            Assert.Equal(new DateTime(2024, 3, 10, 12, 0, 0), ServerDateTime.Now());
-            Assert.Equal(TimeSpan.FromMinutes(30), ServerDateTime.Subtract("2024-03-10 11:30:00"));
-            Assert.True(ServerDateTime.IsToday("2024-03-10 23:59:59"));
-            Assert.True(ServerDateTime.IsYesterday("2024-03-09 23:59:59"));
-            Assert.True(ServerDateTime.IsTomorrow("2024-03-11 00:00:00"));
-            Assert.Equal("3-10-2024 12:00:00", ServerDateTime.TimestampStringFormat());
+                Assert.Equal(new DateTime(2024, 3, 10, 12, 0, 0), ServerDateTime.Now());
+                Assert.Equal(TimeSpan.FromMinutes(30), ServerDateTime.Subtract("2024-03-10 11:30:00"));
+                Assert.True(ServerDateTime.IsToday("2024-03-10 23:59:59"));
+                Assert.True(ServerDateTime.IsYesterday("2024-03-09 23:59:59"));
+                Assert.True(ServerDateTime.IsTomorrow("2024-03-11 00:00:00"));
+                Assert.Equal("3-10-2024 12:00:00", ServerDateTime.TimestampStringFormat());
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
@@ -168,6 +179,9 @@ namespace Launcher.Tests
             Assert.Equal("abc中", field.GetMessage());
             Assert.Equal(("", 6), reports[0]);
             Assert.Equal(("abc中", 0), reports[^1]);
+            field.SetMessage("abcd");
+            input.Append("中");
+            Assert.Equal("abcd", field.GetMessage());
             input.textComponent.text = "abc";
             input.DeactivateInputField();
             Assert.Equal("abc", field.GetMessage());
@@ -176,7 +190,10 @@ namespace Launcher.Tests
             Assert.False(field.ValidateEmail());
             field.SetMessage("kalo.z@mail.com.tw");
             Assert.True(field.ValidateEmail());
+            field.SetMessage("kalo@zalrora.info");
+            Assert.True(field.ValidateEmail());
             Assert.True(EmailValidator.Validate("saba_1@zalrora.com"));
+            Assert.True(EmailValidator.Validate("kalo@zalrora.games"));
             Assert.False(EmailValidator.Validate("saba@@zalrora.com"));
         }
 
@@ -237,8 +254,17 @@ namespace Launcher.Tests
             dispatcher.Dispatch(new EventBase("nobodyListens"));
             dispatcher.RemoveEventListener("podSelected", first);
             dispatcher.Dispatch(new EventBase("podSelected"));
+            Action<EventBase> once = null;
+            once = e =>
+            {
+                dispatcher.RemoveEventListener("podSelected", once);
+                dispatcher.AddEventListener("podSelected", first);
+            };
+            dispatcher.AddEventListener("podSelected", once);
+            dispatcher.Dispatch(new EventBase("podSelected"));
+            dispatcher.Dispatch(new EventBase("podSelected"));
 
-            Assert.Equal(new[] { "first podSelected", "second podSelected", "second podSelected" }, got);
+            Assert.Equal(new[] { "first podSelected", "second podSelected", "second podSelected", "second podSelected", "second podSelected", "first podSelected" }, got);
         }
 
         [Fact]
@@ -283,6 +309,8 @@ namespace Launcher.Tests
 
             Assert.Equal(12, prices["sword"]);
             Assert.Throws<SerializableDictionaryException>(() => prices["shield"]);
+            prices["shield"] = 5;
+            Assert.Equal(5, prices["shield"]);
             Assert.True(prices.Remove("sword"));
             Assert.Throws<SerializableDictionaryException>(() => prices.Find("sword"));
         }
@@ -347,6 +375,24 @@ namespace Launcher.Tests
             Assert.False(d.Job.Running);
             Player.RunUntil(() => false, 1.2f);
             d.AssertCompletedIn(4);
+        }
+
+        [Fact]
+        public void CountdownKeepsToTheClockWhenEachWaitRunsLong()
+        {
+            using var world = new World();
+            var manager = new GameObject("TimerScheduleManager").AddComponent<TimerScheduleManager>();
+            var e = new Countdown(6);
+            e.RegisterTo(manager);
+
+            // Frames 0.3 s apart, of at most 0.25 s of game time each: every one-second wait lasts about 1.2 s.
+            Assert.True(Player.RunUntil(() =>
+            {
+                System.Threading.Thread.Sleep(300);
+                return e.Completed > 0;
+            }, 12));
+            e.AssertCompletedIn(6);
+            Assert.True(e.CompletedAfter < 6.8, $"completed after {e.CompletedAfter:0.0} s");
         }
 
         [Fact]
@@ -417,6 +463,13 @@ namespace Launcher.Tests
             Assert.True(World.Until(() => news != null && banner != null));
             Assert.Equal("最新消息", news);
             Assert.Equal((64f, 32f), (banner.rect.width, banner.rect.height));
+            news = null;
+            banner = null;
+            downloader.Download(world.Cdn.Url("missing.txt"), (string text) => news = text);
+            downloader.Download(world.Cdn.Url("missing.png"), (Sprite sprite) => banner = sprite);
+            Player.RunUntil(() => false, 1);
+            Assert.Null(news);
+            Assert.Null(banner);
         }
 
         [Fact]
@@ -460,10 +513,9 @@ namespace Launcher.Tests
             scenes.Load("Arena", LoadSceneMode.Additive);
             scenes.Load("Shop", LoadSceneMode.Additive);
 
-            Assert.True(World.Until(() => loaded.Count > 0));
-            Player.RunUntil(() => false, 0.5f);
-            Assert.Equal(new[] { "Arena" }, loaded);
-            Assert.False(World.Active("ShopRoot"));
+            Assert.True(World.Until(() => loaded.Count == 2));
+            Assert.Equal(new[] { "Arena", "Shop" }, loaded);
+            Assert.True(World.Active("ArenaRoot") && World.Active("ShopRoot"));
         }
 
         [Fact]
@@ -549,6 +601,14 @@ namespace Launcher.Tests
             Assert.Equal(1f, scroll.horizontalNormalizedPosition, 3);
             Frames(6f, 0.5f);
             Assert.Equal(0f, scroll.horizontalNormalizedPosition, 3);
+            var single = new GameObject("SingleBanner");
+            var singleContent = Child<RectTransform>("Content", single.transform);
+            Child<BannerView>("page0", singleContent);
+            var singleScroll = single.AddComponent<ScrollRect>();
+            singleScroll.content = singleContent;
+            single.AddComponent<BannerWidget>().Wire("rect", singleScroll);
+            Frames(1f, 0.5f);
+            Assert.Equal(0f, singleScroll.horizontalNormalizedPosition);
         }
 
         [Fact]
@@ -569,6 +629,10 @@ namespace Launcher.Tests
 
             Assert.InRange(go.transform.position.x, right - 5, right + 5);
             Assert.Equal(220f, go.transform.position.y);
+            snap.OnPointerDown(new PointerEventData { position = new Vector2(300, 220) });
+            snap.OnPointerUp(new PointerEventData { position = new Vector2(200, 220) });
+            Frames(8f, 0.1f);
+            Assert.Equal(50f, go.transform.position.x, 2);
         }
 
         [Fact]

@@ -103,6 +103,11 @@ namespace Launcher.Tests
             Assert.Equal("已是最新版本", World.Shown("txtPopMessage"));
             Assert.Equal(Vector3.zero, At("PopHandler"));
             Assert.Equal(Constants.HidePosition, At("DialogHandler"));
+            dialogs.DoDialogMessage(DialogHandler.EViewId.Id02, "下載失敗");
+            Assert.Equal("下載失敗", World.Shown("txtDialog2Message"));
+            World.Input("click btnDialog2Confirm");
+            Assert.Equal(Constants.HidePosition, At("DialogHandler"));
+            Assert.False(GameObject.Find("DialogManager").GetComponent<Canvas>().enabled);
             dialogs.DoConfirmMessage("確定刪除？", () => answers.Add("confirm"), () => answers.Add("cancel"));
             Assert.Equal("確定刪除？", World.Shown("txtDialog3Message"));
             World.Input("click btnConfirm");

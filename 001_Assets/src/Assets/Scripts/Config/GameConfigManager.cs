@@ -46,12 +46,11 @@ namespace Launcher.Scripts.Config
         {
             _launcher = new Dictionary<string, LauncherVersion>();
             _apps = new Dictionary<string, AppConfig>();
+            _waitForSeconds = new WaitForSeconds(pollingIntervalMinutes * 60);
             if (enablePolling)
             {
                 StartCoroutine(EPolling());
             }
-
-            _waitForSeconds = new WaitForSeconds(pollingIntervalMinutes * 60);
         }
 
         public void PostVersion()

@@ -29,7 +29,7 @@ namespace Fenranor.Infrastructure.Event
 
             if (!_dispatchers.ContainsKey(evt.EventName)) return;
 
-            foreach (var a in _dispatchers[evt.EventName])
+            foreach (var a in _dispatchers[evt.EventName].ToArray())
             {
                 a?.Invoke(evt);
             }

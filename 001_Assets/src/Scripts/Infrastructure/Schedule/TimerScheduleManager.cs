@@ -115,7 +115,7 @@ namespace Fenranor.Infrastructure.Schedule
                         }
                     }
 
-                    _previousDateTime = now;
+                    _previousDateTime = _previousDateTime.AddSeconds(elapsedSeconds);
 
                     if (!anyRunning)
                     {

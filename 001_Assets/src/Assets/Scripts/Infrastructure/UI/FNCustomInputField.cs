@@ -21,7 +21,7 @@ namespace Fenranor.Infrastructure.UI
         [SerializeField] private InputField input;
 
         //最終帳號為兩個字符以上的ASCII英文或數字，並在中間可夾雜「.」、「_」或「-」。
-        const string EmailPattern = @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$";
+        const string EmailPattern = @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$";
         [Tooltip("最大位元數")] [SerializeField] private int maxBytes;
         [Tooltip("過濾掉空白")] [SerializeField] private bool filterWhiteSpace;
         [Tooltip("開啟同步")] [SerializeField] private bool sync;
@@ -61,7 +61,7 @@ namespace Fenranor.Infrastructure.UI
 
         private char OnValidateInput(string s, int index, char addedChar)
         {
-            if (IsOverflow())
+            if (IsOverflow() || GetRenamingSize() < Encoding.UTF8.GetByteCount(addedChar.ToString()))
             {
                 return '\0';
             }

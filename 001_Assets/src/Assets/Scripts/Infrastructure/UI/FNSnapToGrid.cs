@@ -125,7 +125,7 @@ namespace Fenranor.Infrastructure.UI
             var distance = _endpoint - _startPosition;
             distance.Normalize();
             var t = gameObject.transform;
-            t.Translate(distance * (Time.deltaTime * speed));
+            t.Translate(distance * Mathf.Min(Time.deltaTime * speed, (_endpoint - (Vector2)t.position).magnitude));
 
             var overflow = 0f;
             switch (_currentDirection)

@@ -149,7 +149,7 @@ namespace Fenranor.Infrastructure.Utils
 
         public static string TimestampStringFormat()
         {
-            return Now().ToString("M-dd-yyyy HH:mm:ss");
+            return Now().ToString("M-dd-yyyy HH:mm:ss", CultureInfo.InvariantCulture);
         }
 
         #region Private
@@ -161,7 +161,7 @@ namespace Fenranor.Infrastructure.Utils
         /// <returns></returns>
         private static DateTime Parse(string dateTime)
         {
-            return DateTime.ParseExact(dateTime, TimestampFormat, CultureInfo.CurrentCulture);
+            return DateTime.ParseExact(dateTime, TimestampFormat, CultureInfo.InvariantCulture);
         }
 
         #endregion

@@ -35,7 +35,7 @@ namespace Fenranor.Infrastructure.WebDownloader
             using var www = UnityWebRequest.Get(path);
             yield return www.SendWebRequest();
 
-            if (www.result != UnityWebRequest.Result.ConnectionError)
+            if (www.result == UnityWebRequest.Result.Success)
             {
                 onCompleted?.Invoke(www.downloadHandler.text);
             }
@@ -50,7 +50,7 @@ namespace Fenranor.Infrastructure.WebDownloader
             using var www = UnityWebRequestTexture.GetTexture(path);
             yield return www.SendWebRequest();
 
-            if (www.result != UnityWebRequest.Result.ConnectionError)
+            if (www.result == UnityWebRequest.Result.Success)
             {
                 var texture2D = DownloadHandlerTexture.GetContent(www);
                 var sprite = Sprite.Create(texture2D, new Rect(0, 0, texture2D.width, texture2D.height),

@@ -134,8 +134,11 @@ namespace Fenranor.Infrastructure.Collections.Dictionaries
                 if (properties.key.Equals(key))
                 {
                     properties.value = value;
+                    return;
                 }
             }
+
+            Add(key, value);
         }
 
 

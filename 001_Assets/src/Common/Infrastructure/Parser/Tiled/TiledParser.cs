@@ -42,7 +42,7 @@ namespace Fenranor.Infrastructure.Parser.Tiled
                         case "layer":
                             TmxLayer tmxLayer = new TmxLayer();
                             tmxLayer.Parse(xmlNode);
-                            _tmxLayerDict.Add(tmxLayer.Name, tmxLayer);
+                            _tmxLayerDict[tmxLayer.Name] = tmxLayer;
                             break;
                     }
                 }

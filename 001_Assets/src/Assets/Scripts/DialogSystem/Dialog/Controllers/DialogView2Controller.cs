@@ -11,7 +11,7 @@ namespace Launcher.Scripts.DialogSystem.Dialog.Controllers
 
         public override void Execute()
         {
-            View.ConfirmAction = () => { View.DoShow(); };
+            View.ConfirmAction = () => { DialogManager.Instance.HideAll(); };
             View.SetMessage(Data);
         }
     }

@@ -29,8 +29,6 @@ namespace Fenranor.Infrastructure.SceneManagement
 
         public void Load(string sceneName, LoadSceneMode loadSceneMode)
         {
-            if (_running) return;
-
             Validate();
 
             GC.Collect();

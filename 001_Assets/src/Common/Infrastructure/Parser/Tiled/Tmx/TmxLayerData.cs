@@ -28,7 +28,7 @@ namespace Fenranor.Infrastructure.Parser.Tiled.Tmx
                     var row = i / _width;
                     var tile = new TmxLayerTile
                     {
-                        Gid = System.Convert.ToInt32(gid),
+                        Gid = System.Convert.ToInt32(gid & 0x0FFFFFFF),
                         Row = row,
                         Col = col
                     };

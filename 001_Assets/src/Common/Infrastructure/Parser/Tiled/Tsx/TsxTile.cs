@@ -58,6 +58,7 @@ namespace Fenranor.Infrastructure.Parser.Tiled.Tsx
                 case "int":
                     return (T)System.Convert.ChangeType(_xmlNode.GetAttributeInt("value"), typeof(T));
 
+                case "":
                 case "string":
                     return (T)System.Convert.ChangeType(_xmlNode.GetAttributeString("value"), typeof(T));
             }

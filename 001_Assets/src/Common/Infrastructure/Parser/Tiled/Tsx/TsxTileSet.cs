@@ -47,6 +47,7 @@ namespace Fenranor.Infrastructure.Parser.Tiled.Tsx
             if (!ContainsKey(id))
             {
                 Debug.LogWarning($"[GetTsxTileById] not found by id {id}");
+                return null;
             }
 
             return _tsxTileDict[id];

@@ -140,7 +140,7 @@ namespace Fenranor.Infrastructure.Addressable
             HashSet<string> removedSceneNames = new HashSet<string>();
             foreach (var sceneName in _loadedScenes.Keys)
             {
-                if (!ignoreSceneName.Contains(sceneName))
+                if (!ignoreSceneName.Equals(sceneName))
                 {
                     SceneInstance instance = _loadedScenes[sceneName];
                     Debug.Log("unload scene by instance :" + instance);

@@ -15,7 +15,6 @@ namespace Launcher.Scripts.Domain.Lobby.Setting.Resolution
             _view = view;
 
             Init();
-            _view.DoStart();
         }
 
         private void Init()

@@ -22,7 +22,6 @@ namespace Fenranor.Infrastructure.Addressable
             instantiateHandler.Completed += handle =>
             {
                 onCreated(handle.Result);
-                Addressables.Release(instantiateHandler);
             };
             yield return instantiateHandler;
         }
@@ -144,13 +143,13 @@ namespace Fenranor.Infrastructure.Addressable
         
         public IEnumerator UnloadSceneAsync(SceneInstance sceneInstance, Action<Scene> completed)
         {
-            var asyncHandle = Addressables.UnloadSceneAsync(sceneInstance, true);
+            var asyncHandle = Addressables.UnloadSceneAsync(sceneInstance, false);
             asyncHandle.Completed += handle =>
             {
                 completed?.Invoke(handle.Result.Scene);
                 Addressables.Release(asyncHandle);
             };
-            yield return asyncHandle.PercentComplete;
+            yield return asyncHandle;
         }
     }
 }

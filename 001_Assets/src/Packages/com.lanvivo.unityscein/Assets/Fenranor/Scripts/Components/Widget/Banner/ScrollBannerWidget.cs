@@ -62,7 +62,7 @@ namespace Fenranor.Components.Widget.Banner
 
             for (var i = 0; i < rect.content.transform.childCount; i++)
             {
-                _posList.Add(viewWidth * i / contentNeedDragSize);
+                _posList.Add(contentNeedDragSize > 0 ? viewWidth * i / contentNeedDragSize : 0);
             }
 
             rect.horizontalNormalizedPosition = rectContentTargetPosition;
@@ -146,7 +146,7 @@ namespace Fenranor.Components.Widget.Banner
         private void MoveToPage(int targetIndex)
         {
             if (targetIndex < 0 || targetIndex >= _banners.Length)
-                return;
+                targetIndex = _curIndex;
 
             _curIndex = targetIndex;
             _isDrag = false;
