@@ -97,7 +97,7 @@ namespace Fenranor.Infrastructure.Addressable
             
             StartCoroutine(_addressableLoader.LoadSceneAsync(sceneName, sceneMode, onLoadingProgress, instance =>
             {
-                _loadedScenes.Add(sceneName, instance);
+                _loadedScenes[sceneName] = instance;
                 onCompleted?.Invoke(sceneName);
             }));
         }
