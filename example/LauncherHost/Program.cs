@@ -63,11 +63,10 @@ namespace LauncherHost
                 case "rightclick":
                     Press(target, PointerEventData.InputButton.Right);
                     break;
-                case "choose" when words.Length > 2:
-                    target.GetComponent<TMP_Dropdown>().value = int.Parse(words[2]);
+                case "choose" when words.Length > 2 && int.TryParse(words[2], out var index) && target.GetComponent<TMP_Dropdown>() is { } dropdown:
+                    dropdown.value = index;
                     break;
-                case "toggle":
-                    var toggle = target.GetComponent<Toggle>();
+                case "toggle" when target.GetComponent<Toggle>() is { } toggle:
                     toggle.isOn = !toggle.isOn;
                     break;
             }
