@@ -108,7 +108,7 @@ namespace Launcher.Tests
             var tileSet = parser.FindTmxTileSetGid(tile.Gid);
             Assert.Equal("wall.tsx", tileSet.Source);
             parser.ParseTmxTsxTileSet(1, new TextAsset(WallTsx));
-            var props = tileSet.GetTsxTileById(tile.Gid - tileSet.FirstStageId).GetTsxTileGroup().GetTileProps();
+            var props = tileSet.GetTsxTileById(tile.Gid - tileSet.FirstGid).GetTsxTileGroup().GetTileProps();
             Assert.Equal(30, props[0].GetValue<int>());
             Assert.Equal("stone", props[1].GetValue<string>());
             Assert.Equal("grey", props[2].GetValue<string>());

@@ -54,9 +54,9 @@ namespace Fenranor.CUI.Views
 
         public void HideAll()
         {
-            foreach (var keyvaluePair in _panels.Values())
+            foreach (var panel in _panels.Values())
             {
-                keyvaluePair.Hide(false);
+                panel.Hide(false);
             }
         }
 

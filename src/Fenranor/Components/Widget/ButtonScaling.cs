@@ -15,8 +15,8 @@ namespace Fenranor.Components.Widget
         private float _scaleRate;
         private Button _targetButton;
         private Image _image;
-        private float _cWidth;
-        private float _cHeight;
+        private float _halfWidth;
+        private float _halfHeight;
         
         [Tooltip("持續播放時間")]
         [SerializeField] private float duration = 0.2f;
@@ -30,8 +30,8 @@ namespace Fenranor.Components.Widget
             _targetButton = gameObject.GetComponent<Button>();
             _image = gameObject.GetComponent<Image>();
             var rect = gameObject.GetComponent<RectTransform>().rect;
-            _cWidth = rect.width / 2;
-            _cHeight = rect.height / 2;
+            _halfWidth = rect.width / 2;
+            _halfHeight = rect.height / 2;
         }
         
         private void Start()
@@ -39,9 +39,9 @@ namespace Fenranor.Components.Widget
             _originalScale = transform.localScale;
  
             var rect = GetComponent<RectTransform>().rect;
-            var maxLen = Mathf.Max(rect.width, rect.height);
-            var sz = BaseDesignResolution * (1 - size);
-            _scaleRate = maxLen <= BaseDesignResolution ? size : (maxLen - sz) / maxLen;
+            var maxSize = Mathf.Max(rect.width, rect.height);
+            var reduction = BaseDesignResolution * (1 - size);
+            _scaleRate = maxSize <= BaseDesignResolution ? size : (maxSize - reduction) / maxSize;
             _scaleCache = _originalScale * _scaleRate;
         }
         
@@ -52,7 +52,7 @@ namespace Fenranor.Components.Widget
                 return;
             }
             
-            UpdateRayCastPending(_scaleRate);
+            UpdateRaycastPadding(_scaleRate);
             transform.transform.localScale = _scaleCache;
         }
  
@@ -66,7 +66,7 @@ namespace Fenranor.Components.Widget
             transform.DOScale(_originalScale, duration).SetEase(Ease.OutBack).onComplete = () =>
             {
                 transform.transform.localScale = _originalScale;
-                UpdateRayCastPending(1);
+                UpdateRaycastPadding(1);
             };
         }
  
@@ -85,7 +85,7 @@ namespace Fenranor.Components.Widget
             return _targetButton.interactable;
         }
         
-        private void UpdateRayCastPending(float scaleRate)
+        private void UpdateRaycastPadding(float scaleRate)
         {
             if (_image == null)
             {
@@ -94,8 +94,8 @@ namespace Fenranor.Components.Widget
             
             var scaledRate = 1 - scaleRate;
             Debug.LogFormat("rate: {0}", scaledRate);
-            var xSpace = _cWidth * scaledRate;
-            var ySpace = _cHeight * scaledRate;
+            var xSpace = _halfWidth * scaledRate;
+            var ySpace = _halfHeight * scaledRate;
             var left = xSpace * -1;
             var right = xSpace * -1;
             var top = ySpace * -1;

@@ -58,7 +58,7 @@ namespace Fenranor.Infrastructure.FSM
         public bool Running { get; set; }
         private FsmState<TValue> _currentState;
         private readonly Queue<TKey> _appendingQueues;
-        private TValue _t;
+        private TValue _target;
 
         /// <summary>
         /// 當前的物件.
@@ -86,7 +86,7 @@ namespace Fenranor.Infrastructure.FSM
         /// <param name="t"></param>
         public virtual void Init(TValue t)
         {
-            this._t = t;
+            _target = t;
             InitState();
 
             foreach (var state in _states.Values)
@@ -121,7 +121,7 @@ namespace Fenranor.Infrastructure.FSM
         public void Add(TKey stateName, FsmState<TValue> state)
         {
             _states.Add(stateName, state);
-            state.Awake(_t);
+            state.Awake(_target);
         }
 
         /// <summary>

@@ -39,7 +39,7 @@ namespace Fenranor.Infrastructure.UI
 
             input.onValidateInput += OnValidateInput;
             input.onValueChanged.AddListener(OnValueChanged);
-            ContentChangedAction?.Invoke(GetMessage(), GetRenamingSize());
+            ContentChangedAction?.Invoke(GetMessage(), GetRemainingSize());
         }
 
         public void SetMessage(string value)
@@ -61,7 +61,7 @@ namespace Fenranor.Infrastructure.UI
 
         private char OnValidateInput(string s, int index, char addedChar)
         {
-            if (IsOverflow() || GetRenamingSize() < Encoding.UTF8.GetByteCount(addedChar.ToString()))
+            if (IsOverflow() || GetRemainingSize() < Encoding.UTF8.GetByteCount(addedChar.ToString()))
             {
                 return '\0';
             }
@@ -81,14 +81,14 @@ namespace Fenranor.Infrastructure.UI
 
         private void OnValueChanged(string s)
         {
-            ContentChangedAction?.Invoke(GetMessage(), GetRenamingSize());
+            ContentChangedAction?.Invoke(GetMessage(), GetRemainingSize());
         }
 
         /// <summary>
         /// 計算目前輸入字元位元數
         /// </summary>
         /// <returns></returns>
-        private int GetRenamingSize()
+        private int GetRemainingSize()
         {
             var bytes = Encoding.UTF8.GetByteCount(input.text);
             return maxBytes - bytes;
@@ -100,7 +100,7 @@ namespace Fenranor.Infrastructure.UI
         /// <returns></returns>
         private bool IsOverflow()
         {
-            return GetRenamingSize() <= 0;
+            return GetRemainingSize() <= 0;
         }
         
         private void OnEndEdit(string arg0)

@@ -122,10 +122,10 @@ namespace Fenranor.Infrastructure.UI
 
         private void DoMove()
         {
-            var distance = _endpoint - _startPosition;
-            distance.Normalize();
+            var direction = _endpoint - _startPosition;
+            direction.Normalize();
             var t = gameObject.transform;
-            t.Translate(distance * Mathf.Min(Time.deltaTime * speed, (_endpoint - (Vector2)t.position).magnitude));
+            t.Translate(direction * Mathf.Min(Time.deltaTime * speed, (_endpoint - (Vector2)t.position).magnitude));
 
             var overflow = 0f;
             switch (_currentDirection)

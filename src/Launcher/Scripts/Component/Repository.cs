@@ -22,12 +22,12 @@ namespace Launcher.Scripts.Component
             }
         }
 
-        public T Clone<T>(string n, bool instance)
+        public T Clone<T>(string path, bool instance)
         {
-            var target = content.transform.Find(n);
+            var target = content.transform.Find(path);
             if (target == null)
             {
-                Debug.LogError("找不到實體 " + n);
+                Debug.LogError("找不到實體 " + path);
                 throw new System.ArgumentException("找不到實體");
             }
 
@@ -40,12 +40,12 @@ namespace Launcher.Scripts.Component
             return target.GetComponent<T>();
         }
 
-        public Transform Clone(string n, bool instance)
+        public Transform Clone(string path, bool instance)
         {
-            var target = content.transform.Find(n);
+            var target = content.transform.Find(path);
             if (target == null)
             {
-                Debug.LogError("找不到實體 " + n);
+                Debug.LogError("找不到實體 " + path);
                 throw new System.ArgumentException("找不到實體");
             }
 

@@ -130,15 +130,15 @@ namespace Launcher.Scripts.Config
         {
             _launcher.Clear();
             _apps.Clear();
-            var ls = JsonUtility.FromJson<LauncherVersionList<LauncherVersion>>(jsonStr);
-            var aps = JsonUtility.FromJson<AppConfigList<AppConfig>>(jsonStr);
-            _defaultAppId = ls.defaultAppId;
-            foreach (var obj in ls.launcher)
+            var launcherList = JsonUtility.FromJson<LauncherVersionList<LauncherVersion>>(jsonStr);
+            var appList = JsonUtility.FromJson<AppConfigList<AppConfig>>(jsonStr);
+            _defaultAppId = launcherList.defaultAppId;
+            foreach (var obj in launcherList.launcher)
             {
                 _launcher.Add(obj.platform, obj);
             }
 
-            foreach (var obj in aps.apps)
+            foreach (var obj in appList.apps)
             {
                 var key = obj.id + obj.operationType;
                 Debug.LogFormat("key: {0}", key);
@@ -169,25 +169,25 @@ namespace Launcher.Scripts.Config
 
         public List<AppConfig> GetAppsConfig()
         {
-            var rst = new List<AppConfig>();
+            var result = new List<AppConfig>();
             foreach (var obj in _apps.Values)
             {
                 if (obj.operationType.Equals(Constants.PlatformName()))
                 {
-                    rst.Add(obj);
+                    result.Add(obj);
                 }
             }
 
-            return rst;
+            return result;
         }
 
         public static void DetectResolution()
         {
-            var defaultR = FindDefaultResolution();
+            var defaultResolution = FindDefaultResolution();
             // 設置解析度
             if (!UserSaving.HasResolution())
             {
-                UserSaving.SetResolution(defaultR);
+                UserSaving.SetResolution(defaultResolution);
             }
 
             if (!UserSaving.HasFullScreen())

@@ -10,7 +10,7 @@ namespace Launcher.Scripts.Tools
 {
     public static class PodCommandUtils
     {
-        public static void GentAccessControl(string folderPath)
+        public static void GrantAccessControl(string folderPath)
         {
             var startinfo = new ProcessStartInfo
             {

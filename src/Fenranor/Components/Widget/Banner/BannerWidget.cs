@@ -117,7 +117,7 @@ namespace Fenranor.Components.Widget.Banner
             }
             else
             {
-                MovePre();
+                MovePrevious();
             }
 
             StartCoroutine(AutoDrag());
@@ -138,7 +138,7 @@ namespace Fenranor.Components.Widget.Banner
             MoveToPage(_curIndex + 1);
         }
 
-        private void MovePre()
+        private void MovePrevious()
         {
             MoveToPage(_curIndex - 1);
         }

@@ -42,9 +42,9 @@ namespace Fenranor.Infrastructure.Collections.Dictionaries
         {
             var keys = new List<TKey>();
 
-            foreach (var propertiesAndProperties in list)
+            foreach (var properties in list)
             {
-                keys.Add(propertiesAndProperties.key);
+                keys.Add(properties.key);
             }
 
             return keys;
@@ -58,9 +58,9 @@ namespace Fenranor.Infrastructure.Collections.Dictionaries
         {
             var values = new List<TValue>();
 
-            foreach (var propertiesAndProperties in list)
+            foreach (var properties in list)
             {
-                values.Add(propertiesAndProperties.value);
+                values.Add(properties.value);
             }
 
             return values;
@@ -91,11 +91,11 @@ namespace Fenranor.Infrastructure.Collections.Dictionaries
         /// <returns></returns>
         public bool Remove(TKey key)
         {
-            foreach (var propertiesAndProperties in list)
+            foreach (var properties in list)
             {
-                if (propertiesAndProperties.key.Equals(key))
+                if (properties.key.Equals(key))
                 {
-                    list.Remove(propertiesAndProperties);
+                    list.Remove(properties);
                     return true;
                 }
             }
@@ -149,9 +149,9 @@ namespace Fenranor.Infrastructure.Collections.Dictionaries
         /// <returns></returns>
         public bool Contains(TKey key)
         {
-            foreach (var propertiesAndProperties in list)
+            foreach (var properties in list)
             {
-                if (propertiesAndProperties.key.Equals(key))
+                if (properties.key.Equals(key))
                 {
                     return true;
                 }

@@ -4,8 +4,8 @@ namespace Fenranor.Infrastructure.FSM.State
 {
     public abstract class FsmState<T> : FsmStateBase<T>
     {
-        private T _t;
-        public T Target => _t;
+        private T _target;
+        public T Target => _target;
 
         protected FsmState()
         {
@@ -27,7 +27,7 @@ namespace Fenranor.Infrastructure.FSM.State
 
         public void Init(T t)
         {
-            _t = t;
+            _target = t;
         }
 
         public override void Awake(T t)

@@ -12,31 +12,31 @@ namespace Fenranor.Infrastructure.Parser.Tiled
             _node = node;
         }
 
-        public int GetAttributeInt(string n)
+        public int GetAttributeInt(string name)
         {
-            if (IsEmpty(n)) return 0;
+            if (IsEmpty(name)) return 0;
 
-            return Convert.ToInt32(_node.Attributes[n].Value);
+            return Convert.ToInt32(_node.Attributes[name].Value);
         }
 
-        public double GetAttributeDouble(string n)
+        public double GetAttributeDouble(string name)
         {
-            if (IsEmpty(n)) return 0;
-            return Convert.ToDouble(_node.Attributes[n].Value);
+            if (IsEmpty(name)) return 0;
+            return Convert.ToDouble(_node.Attributes[name].Value);
         }
 
-        public string GetAttributeString(string n)
+        public string GetAttributeString(string name)
         {
-            if (IsEmpty(n)) return string.Empty;
+            if (IsEmpty(name)) return string.Empty;
 
-            return Convert.ToString(_node.Attributes[n].Value);
+            return Convert.ToString(_node.Attributes[name].Value);
         }
 
-        public float GetAttributeFloat(string n)
+        public float GetAttributeFloat(string name)
         {
-            if (IsEmpty(n)) return 0f;
+            if (IsEmpty(name)) return 0f;
 
-            return (float)Convert.ToDouble(_node.Attributes[n].Value);
+            return (float)Convert.ToDouble(_node.Attributes[name].Value);
         }
 
         public XmlNode GetXmlNode()
@@ -49,9 +49,9 @@ namespace Fenranor.Infrastructure.Parser.Tiled
             return _node.Value;
         }
 
-        private bool IsEmpty(string n)
+        private bool IsEmpty(string name)
         {
-            return _node.Attributes[n] == null;
+            return _node.Attributes[name] == null;
         }
     }
 }

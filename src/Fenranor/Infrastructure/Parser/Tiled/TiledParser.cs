@@ -84,7 +84,7 @@ namespace Fenranor.Infrastructure.Parser.Tiled
             int key = 0;
             for (int i = 0; i < total; i++)
             {
-                int id = _tmxTileSetList[i].FirstStageId;
+                int id = _tmxTileSetList[i].FirstGid;
                 if (gid >= id && target < id)
                 {
                     target = id;

@@ -13,7 +13,7 @@ namespace Fenranor.Infrastructure.Parser.Tiled.Tmx
         /// 屆時 unity 的 tilemap 只要透過 sprite index  index = 2064 - gid = 0,
         /// 2064 是 unity 的算法= GetX() + GetY() * GetWidth().
         /// </summary>
-        private TmxLayerData _txmTmxLayerData;
+        private TmxLayerData _tmxLayerData;
 
         public void Parse(CustomXmlNode xmlNode)
         {
@@ -21,13 +21,13 @@ namespace Fenranor.Infrastructure.Parser.Tiled.Tmx
             XmlNode layerData = xmlNode.GetXmlNode().FirstChild;
             Name = xmlNode.GetAttributeString("name");
 
-            _txmTmxLayerData = new TmxLayerData(layerWidth);
-            _txmTmxLayerData.Parse(new CustomXmlNode(layerData));
+            _tmxLayerData = new TmxLayerData(layerWidth);
+            _tmxLayerData.Parse(new CustomXmlNode(layerData));
         }
 
         public TmxLayerTile GetTile(int row, int col)
         {
-            return _txmTmxLayerData.GetTile(row, col);
+            return _tmxLayerData.GetTile(row, col);
         }
     }
 }

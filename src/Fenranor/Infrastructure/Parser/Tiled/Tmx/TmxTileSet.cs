@@ -5,7 +5,7 @@ namespace Fenranor.Infrastructure.Parser.Tiled.Tmx
 {
     public class TmxTileSet
     {
-        public int FirstStageId { get; private set; }
+        public int FirstGid { get; private set; }
         public string Source { get; private set; }
 
         /// <summary>
@@ -23,7 +23,7 @@ namespace Fenranor.Infrastructure.Parser.Tiled.Tmx
 
         public void Parse(CustomXmlNode xmlNode)
         {
-            FirstStageId = xmlNode.GetAttributeInt("firstgid");
+            FirstGid = xmlNode.GetAttributeInt("firstgid");
             var source = ConvertToSource(xmlNode.GetAttributeString("source"));
             Source = source;
         }

@@ -29,10 +29,10 @@ namespace Launcher.Scripts.Domain.Lobby.Launcher.Data
 
         public static string GetStoredFileName(int appId)
         {
-            return GetPersistedCurrentAppIdPath(appId) + GetExtractionName();
+            return GetPersistedCurrentAppIdPath(appId) + GetExtensionName();
         }
 
-        private static string GetExtractionName()
+        private static string GetExtensionName()
         {
             return ".zip";
         }

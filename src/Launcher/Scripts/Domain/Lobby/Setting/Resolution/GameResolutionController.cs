@@ -21,11 +21,11 @@ namespace Launcher.Scripts.Domain.Lobby.Setting.Resolution
         {
             var resolutions = Screen.resolutions;
             Array.Reverse(resolutions);
-            var resolutionDic = new HashSet<UnityEngine.Resolution>();
+            var resolutionSet = new HashSet<UnityEngine.Resolution>();
             foreach (UnityEngine.Resolution resolution in resolutions)
             {
                 bool isExist = false;
-                foreach (var exist in resolutionDic)
+                foreach (var exist in resolutionSet)
                 {
                     if (exist.width == resolution.width && exist.height == resolution.height)
                     {
@@ -39,7 +39,7 @@ namespace Launcher.Scripts.Domain.Lobby.Setting.Resolution
                     TMP_Dropdown.OptionData optionData =
                         new TMP_Dropdown.OptionData($"{resolution.width}x{resolution.height}");
                     _view.AddOptionData(optionData);
-                    resolutionDic.Add(resolution);
+                    resolutionSet.Add(resolution);
                 }
             }
 

@@ -37,7 +37,7 @@ namespace Launcher.Scripts.Domain.Lobby.Pod.FSM.State
             downloader.OnDownloaded += () => downloader.ExtractZipFile(zipFile, appFolder);
             downloader.OnExtractionDone += () =>
             {
-                PodCommandUtils.GentAccessControl(appFolder);
+                PodCommandUtils.GrantAccessControl(appFolder);
                 downloader.Delete(zipFile);
                 _podStorageDataset.Save(_podController.UpdateStoragePodInfo());
                 Target.ChangeState(EPodFSMState.Stop);
