@@ -18,7 +18,7 @@ namespace Fenranor.AddressableBridge
         private void OnClicked()
         {
             Debug.Log("Addressable Download");
-            bridge.LoadAssetAsync<TextAsset>("battle-maps/", "1_1_1.tmx.xml", OnLoadingCompleted);
+            bridge.LoadAssetAsync<TextAsset>(AddressableBundleName.BattleMaps, "1_1_1.tmx.xml", OnLoadingCompleted);
         }
 
         private void OnLoadingCompleted(Sprite sp)

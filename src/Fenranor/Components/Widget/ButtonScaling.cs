@@ -53,7 +53,7 @@ namespace Fenranor.Components.Widget
             }
             
             UpdateRaycastPadding(_scaleRate);
-            transform.transform.localScale = _scaleCache;
+            transform.localScale = _scaleCache;
         }
  
         public void OnPointerUp(PointerEventData eventData)
@@ -65,7 +65,7 @@ namespace Fenranor.Components.Widget
             
             transform.DOScale(_originalScale, duration).SetEase(Ease.OutBack).onComplete = () =>
             {
-                transform.transform.localScale = _originalScale;
+                transform.localScale = _originalScale;
                 UpdateRaycastPadding(1);
             };
         }

@@ -79,8 +79,7 @@ namespace Fenranor.Infrastructure.Addressable
             };
             while (!downloadHandle.IsDone)
             {
-                var progress = downloadHandle.PercentComplete;
-                progressAction?.Invoke(progress);
+                progressAction?.Invoke(downloadHandle.PercentComplete);
                 yield return downloadHandle.PercentComplete;
             }
         }

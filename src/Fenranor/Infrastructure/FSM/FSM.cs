@@ -130,7 +130,7 @@ namespace Fenranor.Infrastructure.FSM
         /// <param name="stateName"></param>
         public void Append(TKey stateName)
         {
-            this._appendingQueues.Enqueue(stateName);
+            _appendingQueues.Enqueue(stateName);
 
             if (!Running) Next();
         }
@@ -153,7 +153,7 @@ namespace Fenranor.Infrastructure.FSM
         {
             Running = true;
             _currentState = _states[stateName];
-            this.CurrentStateName = stateName;
+            CurrentStateName = stateName;
             Debug.LogFormat("Change State : {0}", stateName);
             _currentState.Start();
         }

@@ -52,7 +52,6 @@ namespace Fenranor.Infrastructure.SensitiveWord
             const int maxIndexInAllwords = 7;
             const int defaultAllWordsWith = 128;
             const int maxLengthStartWithKey = 8;
-            const int minUshortValue = 255;
 
             foreach (var word in words)
             {
@@ -74,7 +73,7 @@ namespace Fenranor.Infrastructure.SensitiveWord
 
                 //因為ushort轉byte，_lengthStartWithKey、_maxLengthStartWithKey限制255，(ushort)255屬於其他
                 var lengthStartWithKey = Math.Min(maxLengthStartWithKey, length);
-                var maxLengthWithKey = Math.Min(minUshortValue, length);
+                var maxLengthWithKey = Math.Min(byte.MaxValue, length);
                 var startWithChar = word[0];
                 var endWithChar = word[length - 1];
 

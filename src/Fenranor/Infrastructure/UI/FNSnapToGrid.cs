@@ -31,8 +31,8 @@ namespace Fenranor.Infrastructure.UI
         {
             //計算邊界值
             Vector2 half = interactiveArea.sizeDelta / 2;
-            float x = 0 + half.x;
-            float y = 0 + half.y;
+            float x = half.x;
+            float y = half.y;
             float width = Screen.width - half.x * 2;
             float height = Screen.height - half.y * 2;
             _boundary = new Rect(x, y, width, height);

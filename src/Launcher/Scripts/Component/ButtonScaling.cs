@@ -54,7 +54,7 @@ namespace Launcher.Scripts.Component
                 return;
             }
 
-            transform.transform.localScale = _scaleCache;
+            transform.localScale = _scaleCache;
         }
 
         public void OnPointerUp(PointerEventData eventData)
@@ -65,7 +65,7 @@ namespace Launcher.Scripts.Component
             }
         
             transform.DOScale(_originalScale, duration).SetEase(Ease.OutBack)
-                .onComplete = () => { transform.transform.localScale = _originalScale; };
+                .onComplete = () => { transform.localScale = _originalScale; };
         }
 
         private bool IsEnabled()

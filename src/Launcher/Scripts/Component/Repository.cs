@@ -33,8 +33,7 @@ namespace Launcher.Scripts.Component
 
             if (instance)
             {
-                var clone = Instantiate(target.gameObject).GetComponent<T>();
-                return clone;
+                return Instantiate(target.gameObject).GetComponent<T>();
             }
 
             return target.GetComponent<T>();
@@ -51,8 +50,7 @@ namespace Launcher.Scripts.Component
 
             if (instance)
             {
-                var clone = Instantiate(target);
-                return clone;
+                return Instantiate(target);
             }
 
             return target;

@@ -42,7 +42,7 @@ namespace Launcher.Scripts.DialogSystem.Handler
                 throw new ArgumentOutOfRangeException("not found by viewId:" + viewId);
             }
 
-            var index = ((int)viewId) - 1;
+            var index = (int)viewId - 1;
             var view = views[index];
             foreach (var cell in views)
             {

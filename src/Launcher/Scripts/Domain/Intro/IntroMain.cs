@@ -98,7 +98,7 @@ namespace Launcher.Scripts.Domain.Intro
             
             Debug.LogFormat("Get application version: {0}", Application.version);
             var result = GameConfigManager.Instance.GetLauncherVersion(Constants.PlatformName());
-            AddressableBridge.Instance.SetCustomUrl(this.addressableSplitLabel, result.addressable, ".json");
+            AddressableBridge.Instance.SetCustomUrl(addressableSplitLabel, result.addressable, ".json");
 
             if (result.version.Equals(Application.version))
             {

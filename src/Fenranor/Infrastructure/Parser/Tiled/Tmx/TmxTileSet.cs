@@ -24,8 +24,7 @@ namespace Fenranor.Infrastructure.Parser.Tiled.Tmx
         public void Parse(CustomXmlNode xmlNode)
         {
             FirstGid = xmlNode.GetAttributeInt("firstgid");
-            var source = ConvertToSource(xmlNode.GetAttributeString("source"));
-            Source = source;
+            Source = ConvertToSource(xmlNode.GetAttributeString("source"));
         }
 
         public void ParseTsxTile(TextAsset textAsset)

@@ -32,13 +32,13 @@ namespace Launcher.Scripts.Domain.Intro.View
 
         public void SetCode(int value)
         {
-            this.code.enabled = true;
-            this.code.text = value.ToString();
+            code.enabled = true;
+            code.text = value.ToString();
         }
         
         private void Start()
         {
-            message.text = this.GetLan();
+            message.text = GetLan();
 
             btn.onClick.AddListener(() =>
             {

@@ -6,7 +6,6 @@ using Launcher.Scripts.Domain.Lobby.Pod.View;
 using Launcher.Scripts.Config;
 using Fenranor.CUI.Views;
 using Launcher.Scripts.Domain.Lobby.Launcher.Controller.Entity;
-using Fenranor.Infrastructure.Singleton;
 using UnityEngine;
 
 namespace Launcher.Scripts.Domain.Lobby.Launcher
@@ -43,8 +42,8 @@ namespace Launcher.Scripts.Domain.Lobby.Launcher
             var launchPadController = new LaunchPadController(podLaunchBtnStateHandler, new PodBannerController(bannerView, repository), podHandler);
             Debug.LogFormat("LaunchPadHandler:DoStart::02");
             Debug.LogFormat("GameConfigManager: instance is null = {0}",
-                FNSingletonBehaviorBase<GameConfigManager>.Instance == null);
-            podHandler.DoStart(FNSingletonBehaviorBase<GameConfigManager>.Instance, processHandler, launchPadController, podLaunchBtnStateHandler);
+                GameConfigManager.Instance == null);
+            podHandler.DoStart(GameConfigManager.Instance, processHandler, launchPadController, podLaunchBtnStateHandler);
             Debug.LogFormat("LaunchPadHandler:DoStart::03");
             podLaunchBtnStateHandler.DoStart();
             Debug.LogFormat("LaunchPadHandler:DoStart::04");

@@ -23,8 +23,7 @@ namespace Launcher.Scripts.Domain.Lobby.Launcher.Data
         public static string GetAppExecuteFile(int appId, string appFileName, string exeName)
         {
             var folderPath = Path.Combine(GetPersistedCurrentAppIdPath(appId), appFileName) + ".app";
-            var appPath = Path.Combine(folderPath, "Contents", "MacOS", exeName);
-            return appPath;
+            return Path.Combine(folderPath, "Contents", "MacOS", exeName);
         }
 
         public static string GetStoredFileName(int appId)
