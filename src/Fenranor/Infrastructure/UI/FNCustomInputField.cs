@@ -103,10 +103,10 @@ namespace Fenranor.Infrastructure.UI
             return GetRemainingSize() <= 0;
         }
         
-        private void OnEndEdit(string arg0)
+        private void OnEndEdit(string value)
         {
             string src = input.textComponent.text;
-            if(src.Equals(arg0))
+            if(src.Equals(value))
             {
                 return;
             }

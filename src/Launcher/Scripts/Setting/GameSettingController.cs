@@ -5,7 +5,7 @@ using UnityEngine.UI;
 namespace Launcher.Scripts.Setting
 {
     /// <summary>
-    /// 作為使用者設定遊戳區的控制
+    /// 作為使用者設定遊戲區的控制
     /// </summary>
     public class GameSettingController
     {

@@ -4,7 +4,7 @@ using UnityEngine;
 namespace Launcher.Scripts.Setting
 {
     /// <summary>
-    /// 作為使用者設定遊戳區的對應畫面,
+    /// 作為使用者設定遊戲區的對應畫面,
     /// </summary>
     public class GameSettingView : MonoBehaviour
     {
