@@ -25,6 +25,12 @@ namespace Launcher.Tests
         public readonly string Root = Path.Combine(Path.GetTempPath(), "launcher-test-" + Guid.NewGuid().ToString("N"));
         public readonly Cdn Cdn = new Cdn();
 
+        /// <summary>
+        /// xunit runs a test on a pool thread, which the frame loop then holds: with the pool at its two-core minimum, a web
+        /// request's continuation waits for the pool to grow (half a second and more) while game time runs on 100 times as fast.
+        /// </summary>
+        static World() => ThreadPool.SetMinThreads(16, 16);
+
         public World()
         {
             Directory.CreateDirectory(Path.Combine(Root, "config"));
